@@ -6,7 +6,7 @@ namespace SetupPolaris.Utilitaire.RepCommon {
     /// <summary>
     ///  Classe de collection d'instances de la class TChamp
     /// </summary>
-    public class TChamps<Champ> : CollectionBase where Champ : TChamp {
+    public class TChamps<Champ> : CollectionBase where Champ : class, TChamp {
 
         // Clé = Reference / Objet = Champ
         [NonSerialized()]
