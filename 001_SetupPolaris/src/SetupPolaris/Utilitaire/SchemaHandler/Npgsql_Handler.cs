@@ -1,5 +1,7 @@
 using System;
+using System.Collections;
 using System.Collections.Generic;
+using System.Linq;
 using System.Data;
 using SetupPolaris.Utilitaire.RepCommon;
 
@@ -40,6 +42,20 @@ namespace SetupPolaris.Utilitaire.SchemaHandler
 				default: return RelationType.None;
 			}
 		}
+
+        /// <summary>
+        /// A column read as the text an untyped reader gives: null for NULL, an array's elements
+        /// separated by spaces (indkey), any other value converted (digits, True/False).
+        /// </summary>
+        static string GetText(IDataReader Reader, string Column)
+        {
+            object Value = Reader.GetValue(Reader.GetOrdinal(Column));
+            if (Value is DBNull)
+                return null;
+            if (Value is Array)
+                return string.Join(" ", ((IEnumerable)Value).Cast<object>());
+            return Convert.ToString(Value);
+        }
 
         #endregion
 
@@ -129,21 +145,21 @@ namespace SetupPolaris.Utilitaire.SchemaHandler
                         descChamp.TypeChamp = Reader.GetString(Reader.GetOrdinal("udt_name")).ToLower();
 						if (descChamp.TypeChamp.ToLower() == "numeric")
 						{
-                            int prec = Convert.ToInt32(Reader.GetString(Reader.GetOrdinal("numeric_precision")));
-                            int scal = Convert.ToInt32(Reader.GetString(Reader.GetOrdinal("numeric_scale")));
+                            int prec = Convert.ToInt32(GetText(Reader, "numeric_precision"));
+                            int scal = Convert.ToInt32(GetText(Reader, "numeric_scale"));
 							// Precision and scale pack into one decimal: numeric(10,2) gives
 							// 10.02. A scale of 100 or more would spill into the integer part.
 							descChamp.Taille = (decimal)prec + (((decimal)scal) / 100);
 						}
 						else
 						{
-                            string strEncode = Reader.GetString(Reader.GetOrdinal("character_maximum_length"));
+                            string strEncode = GetText(Reader, "character_maximum_length");
 							if ((strEncode == "") || (strEncode == null))
 							{
                                 // Without a character length, the size is numeric_precision in
                                 // bits divided by 8: int4 with precision 32 gives 4. Integer
                                 // division truncates.
-                                descChamp.Taille = (decimal)(Convert.ToInt32(Reader.GetString(Reader.GetOrdinal("numeric_precision"))) / 8);
+                                descChamp.Taille = (decimal)(Convert.ToInt32(GetText(Reader, "numeric_precision")) / 8);
 							}
 							else
 							{
@@ -324,12 +340,12 @@ namespace SetupPolaris.Utilitaire.SchemaHandler
 						DescriptionCle descCle = new DescriptionCle();
                         descCle.Cle = Reader.GetString(Reader.GetOrdinal("indexname")).ToLower();
                         // indisunique arrives as text and is parsed with Convert.ToBoolean.
-                        descCle.Unique = Convert.ToBoolean(Reader.GetString(Reader.GetOrdinal("indisunique")));
+                        descCle.Unique = Convert.ToBoolean(GetText(Reader, "indisunique"));
 						List<int> posList = new List<int>();
                         // indkey is a space-separated list of 1-based column numbers; "1 3"
                         // becomes positions 0 and 2. A 0 entry for an expression column would give
                         // -1.
-                        foreach (string pos in Reader.GetString(Reader.GetOrdinal("indkey")).Split(' '))
+                        foreach (string pos in GetText(Reader, "indkey").Split(' '))
 						{
 							posList.Add(Convert.ToInt32(pos) - 1);//Index Postgre donné à partir de 1
 						}
