@@ -146,9 +146,7 @@ namespace SetupPolaris.Utilitaire.RepCommon
                             if (Champs.Nom.StartsWith("no_"))
                             {
                                 //table de correspondance
-                                string RechercheTable = Champs.Nom.Replace("no_", "");
-                                // Only the first "no_" is removed by the intent, but Replace
-                                // removes every occurrence in the name.
+                                string RechercheTable = Champs.Nom.Substring("no_".Length);
                                 InfoTable ColonneClient = Entities.ReturnObject(RechercheTable);
                                 //On creé des contraintes d'intégrité référentielle avec les tables ACTION
                                 // le système de recherches fantoms
