@@ -343,8 +343,8 @@ namespace implantation
                 vProc.WaitForExit();
 
                 // Only exit code -1 stops here; any other converter exit code goes on to the
-                // update.
-                if (vProc.ExitCode != -1)
+                // update. Unix keeps only the low byte, so under Mono -1 comes back as 255.
+                if (vProc.ExitCode != -1 && vProc.ExitCode != 255)
                 {
                     executeImplementation();
                 }
