@@ -66,7 +66,9 @@ namespace ConsolImplantation
                         if (Table.TypeTable == TypeTable.View) NbVues++;
                     }
                     Console.WriteLine("La base contient {0} tables et {1} vues", Tables.Count - NbVues, NbVues);
-                    if (!Tables.SanityChecks)
+                    if (Tables.SanityChecks)
+                        Console.WriteLine("La base est conforme");
+                    else
                         Console.WriteLine("Attention : la base n'est pas conforme, les index de contrôle manquent");
                     this.Executer(Base);
                 }
