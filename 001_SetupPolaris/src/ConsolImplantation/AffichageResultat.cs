@@ -98,8 +98,10 @@ namespace ConsolImplantation
                 Console.WriteLine("Fichier {0} introuvable", Path.GetFullPath(FichierSQL));
                 return;
             }
-            string Md5 = Md5Hash.FormatHash(Md5Hash.Hash(FichierSQL), false);
-            List<string> Instructions = Decouper(File.ReadAllLines(FichierSQL));
+            // One read: the MD5 kept for a resume is that of the statements run.
+            byte[] Contenu = File.ReadAllBytes(FichierSQL);
+            string Md5 = Md5Hash.HexaHash(Contenu);
+            List<string> Instructions = Decouper(new StreamReader(new MemoryStream(Contenu)));
             int Debut = 0;
             if (Base.Reprise && File.Exists(FichierReprise))
             {
@@ -132,11 +134,12 @@ namespace ConsolImplantation
         /// <summary>
         /// Une instruction se termine à la ligne qui finit par «;».
         /// </summary>
-        static List<string> Decouper(string[] Lignes)
+        static List<string> Decouper(TextReader Lecteur)
         {
             List<string> Instructions = new List<string>();
             StringBuilder Courante = new StringBuilder();
-            foreach (string Ligne in Lignes)
+            string Ligne;
+            while ((Ligne = Lecteur.ReadLine()) != null)
             {
                 Courante.AppendLine(Ligne);
                 if (Ligne.TrimEnd().EndsWith(";"))
