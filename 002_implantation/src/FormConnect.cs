@@ -360,8 +360,8 @@ namespace implantation
         void executeImplementation()
         {
             // Argument order is server, database, user, password, resume flag, then port, since
-            // {5} comes before {4}. The flag is written as True or False. An empty field adds no
-            // token, so the arguments after it move one place left.
+            // {5} comes before {4}. The flag is written as True or False. An empty field is passed
+            // as "", an empty argument, so the arguments after it keep their places.
             System.Diagnostics.ProcessStartInfo vStartInfo =
             new System.Diagnostics.ProcessStartInfo("ConsolImplantation.exe"
                 , String.Format("{0} {1} {2} {3} {5} {4}",new object[] 
@@ -382,12 +382,12 @@ namespace implantation
         /// Quotes one argument using Windows command-line parsing rules. Backslashes stay literal
         /// unless a quote follows them. Before a quote they are doubled, and one more is added to
         /// escape the quote. Trailing backslashes are doubled because the closing quote follows.
-        /// Example: C:\a\ becomes "C:\a\\", and x"y becomes "x\"y". Null or empty input comes back
-        /// unquoted.
+        /// Example: C:\a\ becomes "C:\a\\", and x"y becomes "x\"y". Empty input becomes "", and
+        /// null comes back as null.
         /// </summary>
         static string QuoteArgument(string value)
         {
-            if (String.IsNullOrEmpty(value)) return value;
+            if (value == null) return value;
 
             StringBuilder vBuilder = new StringBuilder("\"");
             int vBackslashes = 0;
