@@ -46,6 +46,12 @@ namespace Implantation.Tests
             Assert.Null(Champs.ReturnObject("id"));
             Assert.Equal(0, Champs.ReturnPos("nom"));
 
+            // RemoveAt, inherited from the list, forgets the key too.
+            Champs.Add(Id);
+            Champs.RemoveAt(0);
+            Assert.Null(Champs.ReturnObject("nom"));
+            Assert.Equal(1, Champs.Add(Champ("nom", "text")));
+
             Assert.Throws<ArgumentException>(() => Champs.Insert(0, Id));
         }
     }

@@ -21,9 +21,10 @@ namespace SetupPolaris.Utilitaire.RepCommon {
         public int Add(Champ value) {
             int i = 0;
             if (_ListeH.ContainsKey(value.Reference)) {
-                // Find the old entry's position while the map still holds it. Swapping the two
-                // lines would look up the new instance, which is not yet in the list.
-                this[IndexOf(_ListeH[value.Reference])] = value;
+                // Find the old entry's position while the map still holds it; updating the map
+                // first would look up the new instance, which is not yet in the list.
+                i = IndexOf(_ListeH[value.Reference]);
+                this[i] = value;
                 _ListeH[value.Reference] = value;
             }
             else {
@@ -89,6 +90,8 @@ namespace SetupPolaris.Utilitaire.RepCommon {
                                                                  value.GetType().ToString(),
                                                                  this.GetType().ToString()));
             }
+            // Every removal, RemoveAt included, takes the key out of the map.
+            _ListeH.Remove(((Champ)value).Reference);
         }
 
         protected override void OnSet(int index, Object oldValue, Object newValue) {
