@@ -30,8 +30,8 @@ namespace implantation
                     {
                         vWidth = MaxSize;
                         // Example: 800x600 with MaxSize 400 gives a ratio of 1.333, so the result
-                        // is 400x300. The cast rounds the short side down.
-                        vHeigth = (int)((double)MaxSize / vRatio);
+                        // is 400x300. The cast rounds the short side down, to one pixel at least.
+                        vHeigth = System.Math.Max(1, (int)((double)MaxSize / vRatio));
                     }
                 }
                 else
@@ -40,7 +40,7 @@ namespace implantation
                     if (Img.Height > MaxSize)
                     {
                         vHeigth = MaxSize;
-                        vWidth = (int)((double)MaxSize * vRatio);
+                        vWidth = System.Math.Max(1, (int)((double)MaxSize * vRatio));
                     }
                 }
             }
@@ -75,21 +75,21 @@ namespace implantation
             if (vRatioDest >= 1)
             {
                 vIntermidiateWidth = Width;
-                vIntermidiateHeight = (int)(vIntermidiateWidth / vRatioSource);
+                vIntermidiateHeight = System.Math.Max(1, (int)(vIntermidiateWidth / vRatioSource));
                 if (vIntermidiateHeight > Height)
                 {
                     vIntermidiateHeight = Height;
-                    vIntermidiateWidth = (int)(vIntermidiateHeight * vRatioSource);
+                    vIntermidiateWidth = System.Math.Max(1, (int)(vIntermidiateHeight * vRatioSource));
                 }
             }
             else
             {
                 vIntermidiateHeight = Height;
-                vIntermidiateWidth = (int)(vIntermidiateHeight * vRatioSource);
+                vIntermidiateWidth = System.Math.Max(1, (int)(vIntermidiateHeight * vRatioSource));
                 if (vIntermidiateWidth > Width)
                 {
                     vIntermidiateWidth = Width;
-                    vIntermidiateHeight = (int)(vIntermidiateWidth / vRatioSource);
+                    vIntermidiateHeight = System.Math.Max(1, (int)(vIntermidiateWidth / vRatioSource));
                 }
             }
 

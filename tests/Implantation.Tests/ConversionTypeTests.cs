@@ -38,6 +38,9 @@ namespace Implantation.Tests
             Assert.Equal(new Size(300, 400), RetailImg(Image(600, 800), 400).Size);
             Assert.Equal(new Size(100, 50), RetailImg(Image(100, 50), 200).Size);
             Assert.Equal(new Size(800, 400), RetailImg(Image(800, 400), 0).Size);
+            // The short side of a thin strip keeps one pixel.
+            Assert.Equal(new Size(200, 1), RetailImg(Image(1000, 1), 200).Size);
+            Assert.Equal(new Size(1, 200), RetailImg(Image(1, 1000), 200).Size);
             Assert.Null(RetailImg(null, 200));
         }
 

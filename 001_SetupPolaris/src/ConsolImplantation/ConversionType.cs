@@ -24,9 +24,8 @@ namespace ConsolImplantation
                     if (Img.Width > MaxSize)
                     {
                         iW = MaxSize;
-                        // Truncation to int can produce a height of 0 for very wide images, which
-                        // makes the Bitmap constructor throw.
-                        iH = (int)((double)MaxSize / dr);
+                        // The short side keeps one pixel at least, for very wide images.
+                        iH = System.Math.Max(1, (int)((double)MaxSize / dr));
                     }
                 }
                 else
@@ -34,7 +33,7 @@ namespace ConsolImplantation
                     if (Img.Height > MaxSize)
                     {
                         iH = MaxSize;
-                        iW = (int)((double)iH * dr);
+                        iW = System.Math.Max(1, (int)((double)iH * dr));
                     }
                 }
             }
@@ -67,21 +66,21 @@ namespace ConsolImplantation
             if (drCible >= 1.0)
             {
                 iW = Width;
-                iH = (int)((double)iW / dr);
+                iH = System.Math.Max(1, (int)((double)iW / dr));
                 if (iH > Height)
                 {
                     iH = Height;
-                    iW = (int)((double)iH * dr);
+                    iW = System.Math.Max(1, (int)((double)iH * dr));
                 }
             }
             else
             {
                 iH = Height;
-                iW = (int)((double)iH * dr);
+                iW = System.Math.Max(1, (int)((double)iH * dr));
                 if (iW > Width)
                 {
                     iW = Width;
-                    iH = (int)((double)iW / dr);
+                    iH = System.Math.Max(1, (int)((double)iW / dr));
                 }
             }
             if (!Strict)
