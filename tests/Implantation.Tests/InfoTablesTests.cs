@@ -104,13 +104,14 @@ namespace Implantation.Tests
         [Fact]
         public void Sort_PutsEachTableAfterTheTablesItReferences_AndViewsLast()
         {
-            Base.Reset(Schema);
+            Base.Reset(Schema + "CREATE VIEW liste AS SELECT nom FROM magasin;");
             List<string> Noms = Sorted();
 
             Assert.True(Noms.IndexOf("magasin") < Noms.IndexOf("article"));
             Assert.True(Noms.IndexOf("article") < Noms.IndexOf("vente"));
-            Assert.StartsWith("_view_", Noms[4]);
-            Assert.StartsWith("_view_", Noms[5]);
+            // A view is last, whether or not its name starts with "_".
+            foreach (string Vue in new[] { "_view_u_article", "_view_jeu", "liste" })
+                Assert.True(Noms.IndexOf(Vue) >= 4);
         }
 
         [Fact]

@@ -246,6 +246,8 @@ namespace SetupPolaris.Utilitaire.RepCommon
                 return true;
             if (FromTableName == "cp_param" && ToTableName == "critmod")
                 return true;
+            if (FromTableName == "critmod" && ToTableName == "cp_param")
+                return true;
             if (FromTableName == "pays" || ToTableName == "pays")
                 return true;
 
@@ -354,13 +356,13 @@ namespace SetupPolaris.Utilitaire.RepCommon
             }
             public int Compare(InfoTable x, InfoTable y)
             {
-                // Names starting with "_" sort after all ordered tables. Any other table missing
-                // from the order makes the dictionary lookup throw.
+                // Views and names starting with "_" sort after all ordered tables. Any other table
+                // missing from the order makes the dictionary lookup throw.
                 int PosX = this._DicTable.Count;
                 int PosY = this._DicTable.Count;
-                if (x.Table[0] != '_')
+                if (x.Table[0] != '_' && x.TypeTable != TypeTable.View)
                     PosX = this._DicTable[x.Table];
-                if (y.Table[0] != '_')
+                if (y.Table[0] != '_' && y.TypeTable != TypeTable.View)
                     PosY = this._DicTable[y.Table];
                 return PosX.CompareTo(PosY);
             }
