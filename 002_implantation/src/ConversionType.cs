@@ -22,7 +22,7 @@ namespace implantation
             int vWidth = Img.Width;
             if (MaxSize > 0)
             {
-                double vRatio = (double)Img.Width / (double)Img.Height;
+                double vRatio = (double)Img.Width / Img.Height;
                 if (vRatio > 1)
                 {
                     // Image trop large
@@ -31,7 +31,7 @@ namespace implantation
                         vWidth = MaxSize;
                         // Example: 800x600 with MaxSize 400 gives a ratio of 1.333, so the result
                         // is 400x300. The cast rounds the short side down, to one pixel at least.
-                        vHeigth = System.Math.Max(1, (int)((double)MaxSize / vRatio));
+                        vHeigth = System.Math.Max(1, (int)(MaxSize / vRatio));
                     }
                 }
                 else
@@ -40,7 +40,7 @@ namespace implantation
                     if (Img.Height > MaxSize)
                     {
                         vHeigth = MaxSize;
-                        vWidth = System.Math.Max(1, (int)((double)MaxSize * vRatio));
+                        vWidth = System.Math.Max(1, (int)(MaxSize * vRatio));
                     }
                 }
             }
@@ -66,8 +66,8 @@ namespace implantation
         public static Bitmap RetailImg(Image Img, int Width, int Height, bool Strict, Color Backcolor)
         {
             if (Img == null || Img.Height < 1 || Img.Width < 1 || Width < 1 || Height < 1) return null;
-            double vRatioSource = (double)Img.Width / (double)Img.Height;
-            double vRatioDest = (double)Width / (double)Height;
+            double vRatioSource = (double)Img.Width / Img.Height;
+            double vRatioDest = (double)Width / Height;
 
             int vIntermidiateWidth = 0, vIntermidiateHeight = 0;
             // Fills the destination's longer side first, then clamps the other side if it

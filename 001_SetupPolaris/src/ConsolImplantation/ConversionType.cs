@@ -18,14 +18,14 @@ namespace ConsolImplantation
             if (MaxSize > 0)
             {
                 // Example: 800x400 with MaxSize 200 gives ratio 2.0, so width 200 and height 100.
-                dr = (double)Img.Width / (double)Img.Height;
+                dr = (double)Img.Width / Img.Height;
                 if (dr > 1.0)
                 {
                     if (Img.Width > MaxSize)
                     {
                         iW = MaxSize;
                         // The short side keeps one pixel at least, for very wide images.
-                        iH = System.Math.Max(1, (int)((double)MaxSize / dr));
+                        iH = System.Math.Max(1, (int)(MaxSize / dr));
                     }
                 }
                 else
@@ -33,7 +33,7 @@ namespace ConsolImplantation
                     if (Img.Height > MaxSize)
                     {
                         iH = MaxSize;
-                        iW = System.Math.Max(1, (int)((double)iH * dr));
+                        iW = System.Math.Max(1, (int)(iH * dr));
                     }
                 }
             }
@@ -56,8 +56,8 @@ namespace ConsolImplantation
         public static Bitmap RetailImg(Image Img, int Width, int Height, bool Strict, Color Backcolor)
         {
             if (Img == null || Img.Height < 1 || Img.Width < 1 || Width < 1 || Height < 1) return null;
-            double dr = (double)Img.Width / (double)Img.Height;
-            double drCible = (double)Width / (double)Height;
+            double dr = (double)Img.Width / Img.Height;
+            double drCible = (double)Width / Height;
             int iW = 0;
             int iH = 0;
             // The first guess fills the longer side of the target and falls back to the other side
@@ -66,21 +66,21 @@ namespace ConsolImplantation
             if (drCible >= 1.0)
             {
                 iW = Width;
-                iH = System.Math.Max(1, (int)((double)iW / dr));
+                iH = System.Math.Max(1, (int)(iW / dr));
                 if (iH > Height)
                 {
                     iH = Height;
-                    iW = System.Math.Max(1, (int)((double)iH * dr));
+                    iW = System.Math.Max(1, (int)(iH * dr));
                 }
             }
             else
             {
                 iH = Height;
-                iW = System.Math.Max(1, (int)((double)iH * dr));
+                iW = System.Math.Max(1, (int)(iH * dr));
                 if (iW > Width)
                 {
                     iW = Width;
-                    iH = System.Math.Max(1, (int)((double)iW / dr));
+                    iH = System.Math.Max(1, (int)(iW / dr));
                 }
             }
             if (!Strict)

@@ -149,7 +149,7 @@ namespace SetupPolaris.Utilitaire.SchemaHandler
                             int scal = Convert.ToInt32(GetText(Reader, "numeric_scale"));
 							// Precision and scale pack into one decimal: numeric(10,2) gives
 							// 10.02. A scale of 100 or more would spill into the integer part.
-							descChamp.Taille = (decimal)prec + (((decimal)scal) / 100);
+							descChamp.Taille = prec + (decimal)scal / 100;
 						}
 						else
 						{
@@ -159,11 +159,11 @@ namespace SetupPolaris.Utilitaire.SchemaHandler
                                 // Without a character length, the size is numeric_precision in
                                 // bits divided by 8: int4 with precision 32 gives 4. Integer
                                 // division truncates.
-                                descChamp.Taille = (decimal)(Convert.ToInt32(GetText(Reader, "numeric_precision")) / 8);
+                                descChamp.Taille = Convert.ToInt32(GetText(Reader, "numeric_precision")) / 8;
 							}
 							else
 							{
-								descChamp.Taille = (decimal)Convert.ToInt32(strEncode);
+								descChamp.Taille = Convert.ToInt32(strEncode);
 							}
 						}
 						infoTable.Champs.Add(descChamp);
