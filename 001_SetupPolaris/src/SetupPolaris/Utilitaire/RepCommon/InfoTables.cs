@@ -137,17 +137,17 @@ namespace SetupPolaris.Utilitaire.RepCommon
                         trv = TypeViewRelation.NoAreDownLink | TypeViewRelation.NoAreUpLink;
                     }
                     //Les colonnes de recherche commencent par no_ 
-                    foreach (DescriptionChamp Champs in TableInfo.Champs)
+                    foreach (DescriptionChamp Champ in TableInfo.Champs)
                     {
                         // Any failure in resolving a column, for example no table named after it,
                         // silently skips that column only.
                         try
                         {
-                            if (Champs.Nom.StartsWith("no_"))
+                            if (Champ.Nom.StartsWith("no_"))
                             {
                                 //table de correspondance
-                                string RechercheTable = Champs.Nom.Substring("no_".Length);
-                                InfoTable ColonneClient = Entities.ReturnObject(RechercheTable);
+                                string RechercheTable = Champ.Nom.Substring("no_".Length);
+                                InfoTable TableRecherchee = Entities.ReturnObject(RechercheTable);
                                 //On creé des contraintes d'intégrité référentielle avec les tables ACTION
                                 // le système de recherches fantoms
                                 // recherche montante est descendante
@@ -160,13 +160,13 @@ namespace SetupPolaris.Utilitaire.RepCommon
                                         {
                                             foreach (DescriptionChamp Colonne in InfoTableChild.Champs)
                                             {
-                                                if (Colonne.Nom == Champs.Nom)
+                                                if (Colonne.Nom == Champ.Nom)
                                                 {
                                                     //la colonne correspond à une colonne libre non identifiée correspondant à la no_Action
                                                     DescriptionRelation Relation = new DescriptionRelation();
                                                     Relation.Name = "view_dynkey_" + (indexForeign++).ToString();
                                                     Relation.ForeignTable = TableInfo.Table;
-                                                    Relation.ForeignIndex = new int[] { TableInfo.Champs.ReturnPos(Champs.Nom) };
+                                                    Relation.ForeignIndex = new int[] { TableInfo.Champs.ReturnPos(Champ.Nom) };
                                                     Relation.Index = new int[] { InfoTableChild.Champs.ReturnPos(Colonne.Nom) };
                                                     InfoTableChild.RelationMontante.Add(Relation);
                                                     // Only the first matching column per table gets a
@@ -184,11 +184,11 @@ namespace SetupPolaris.Utilitaire.RepCommon
                                     DescriptionRelation RelationUp = new DescriptionRelation();
                                     RelationUp.Name = "view_dynkey_" + (indexForeign++).ToString();
                                     RelationUp.ForeignTable = RechercheTable;
-                                    // If no table matches the column suffix, ColonneClient is null
+                                    // If no table matches the column suffix, TableRecherchee is null
                                     // and this throws, which the catch turns into a skip; the
                                     // upward relation is then not added.
-                                    RelationUp.ForeignIndex = new int[] { ColonneClient.Champs.ReturnPos(Champs.Nom) };
-                                    RelationUp.Index = new int[] { TableInfo.Champs.ReturnPos(Champs.Nom) };
+                                    RelationUp.ForeignIndex = new int[] { TableRecherchee.Champs.ReturnPos(Champ.Nom) };
+                                    RelationUp.Index = new int[] { TableInfo.Champs.ReturnPos(Champ.Nom) };
                                     TableInfo.RelationMontante.Add(RelationUp);
                                     foreach (InfoTable InfoTableChild in Entities)
                                     {
@@ -196,12 +196,12 @@ namespace SetupPolaris.Utilitaire.RepCommon
                                         {
                                             foreach (DescriptionChamp Colonne in InfoTableChild.Champs)
                                             {
-                                                if (Colonne.Nom == Champs.Nom)
+                                                if (Colonne.Nom == Champ.Nom)
                                                 {
                                                     DescriptionRelation RelationNext = new DescriptionRelation();
                                                     RelationNext.Name = "view_dynkey_" + (indexForeign++).ToString();
                                                     RelationNext.ForeignTable = TableInfo.Table;
-                                                    RelationNext.ForeignIndex = new int[] { TableInfo.Champs.ReturnPos(Champs.Nom) };
+                                                    RelationNext.ForeignIndex = new int[] { TableInfo.Champs.ReturnPos(Champ.Nom) };
                                                     RelationNext.Index = new int[] { InfoTableChild.Champs.ReturnPos(Colonne.Nom) };
                                                     InfoTableChild.RelationDescendante.Add(RelationNext);
                                                     break;
