@@ -300,8 +300,8 @@ namespace SetupPolaris.Utilitaire.RepCommon
             // ---- on sépare les tables avec créations en ce référent à elle-même
             int ValueBefore = 0;
             // Holds the remaining count from two passes back; when it equals the current count the
-            // ordering has stalled, and references through NOT NULL columns are then ignored to
-            // break cycles. Only nullable links are still required in that case.
+            // ordering has stalled, and references through nullable columns (NotNull true, as
+            // ComputeSchema stores it) are then ignored to break cycles.
             int ValueBeforeX2 = 0;
             while (ListTable.Count != 0)
             {

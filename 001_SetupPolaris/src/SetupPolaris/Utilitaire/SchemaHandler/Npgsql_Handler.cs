@@ -339,7 +339,7 @@ namespace SetupPolaris.Utilitaire.SchemaHandler
 					{
 						DescriptionCle descCle = new DescriptionCle();
                         descCle.Cle = Reader.GetString(Reader.GetOrdinal("indexname")).ToLower();
-                        // indisunique arrives as text and is parsed with Convert.ToBoolean.
+                        // indisunique arrives as a boolean, which GetText gives as True or False.
                         descCle.Unique = Convert.ToBoolean(GetText(Reader, "indisunique"));
 						List<int> posList = new List<int>();
                         // indkey is a space-separated list of 1-based column numbers; "1 3"
